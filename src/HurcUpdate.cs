@@ -148,6 +148,10 @@ public class HurcUpdate : MonoBehaviour
         needSlowSync = false;
         ppTimeCount = 0.1f;
 
+        // The spawner hands the texture number and the hemisphere over as the instantiation data.
+        hurcNO = (int)photonView.instantiationData[0];
+        isInitNorth = (bool)photonView.instantiationData[1];
+
         // Each owner id gets its own sorting order, so overlapping storms draw in a fixed order on
         // every client.
         GetComponent<Renderer>().sortingOrder = 888888 - photonView.ownerId;
@@ -452,7 +456,7 @@ public class HurcUpdate : MonoBehaviour
                     }
                 }
 
-                transform.Translate(moveDirection * moveSpeedScale * moveSpeed * skillSprintScale);
+                transform.Translate(moveDirection * moveSpeedScale * moveSpeed * skillSprintScale, Space.World);
                 // The glide target lies one unit times the current scale ahead. When input stops,
                 // the storm eases toward it each frame at moveSpeed.
                 slowdownPos = transform.localPosition + moveDirection * (1f * moveSpeedScale);
@@ -964,6 +968,22 @@ public class HurcUpdate : MonoBehaviour
 
             rotateSpeed = HURC_OVER_RSPEED - bilv * (HURC_OVER_RSPEED - HURC_MIN_RSPEED);
             moveSpeed = HURC_OVER_MSPEED - bilv * (HURC_OVER_MSPEED - HURC_MIN_MSPEED);
+        }
+    }
+
+    private void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
+    {
+        // The owner sends where its storm is on the map and how strong it is; other clients glide
+        // toward that position and derive the size from the wind speed.
+        if (stream.isWriting)
+        {
+            stream.SendNext(posInEarth);
+            stream.SendNext(windSpeed);
+        }
+        else
+        {
+            netPosition = (Vector3)stream.ReceiveNext();
+            setWindSpeed((float)stream.ReceiveNext());
         }
     }
 
