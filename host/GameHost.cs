@@ -39,15 +39,15 @@ public class GameHost
 		}
 	}
 
-	/// <summary>Starts the stand-ins afresh and shows the title.</summary>
+	/// <summary>Shows the title, ending any scene before it, and starts the other stand-ins afresh.</summary>
 	public GameHost(bool refuse, string prefsFile)
 	{
-		PlayerPrefs.path = prefsFile;
-		PhotonServer.Start(refuse);
-		AdManager.Instance = new AdManager();
 		GameScenes.Register();
 		SceneManager.LoadScene("game_title");
 		Engine.Frame();
+		PlayerPrefs.path = prefsFile;
+		PhotonServer.Start(refuse);
+		AdManager.Instance = new AdManager();
 		Screen();
 	}
 

@@ -16,6 +16,7 @@ public static class GameScenes
 		(new Vector3(-50, 0, 12), new Vector3(24, 2, 30)),
 		(new Vector3(-40, 0, -18), new Vector3(12, 2, 24)),
 		(new Vector3(10, 0, 0), new Vector3(20, 2, 36)),
+		(new Vector3(15, 0, 22), new Vector3(30, 2, 12)),
 		(new Vector3(50, 0, 16), new Vector3(40, 2, 20)),
 		(new Vector3(70, 0, -20), new Vector3(14, 2, 10)),
 	};
