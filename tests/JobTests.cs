@@ -147,13 +147,20 @@ public class JobTests : Round
 	}
 
 	[Fact]
-	public void RankButtonSwitchesBetweenTheLineAndTheTable()
+	public void RankButtonSwitchesBetweenTheLineAndATableStrongestFirst()
 	{
 		Run("play 2 Ann");
+		Alone();
+		Robot(100f, -20, 32);
+		Robot(50f, -30, 32);
+		Robot(20f, -40, 32);
 		Assert.Contains("rank     Survival", Run("wait 1"));
-		string table = Run("rank", "wait 2");
-		Assert.Equal(6, table.Split('\n').Count(l => l.StartsWith("rank ")));
-		Assert.Contains($"me   {Main.getMineRank(),2} Ann", table);
+
+		string[] rows = Run("rank", "wait 2").Split('\n').Where(l => l.StartsWith("rank ") || l.StartsWith("me ")).ToArray();
+		Assert.Equal(5, rows.Length);
+		Assert.Equal(new[] { "100 mph", "50 mph", "30 mph", "20 mph" }, rows.Take(4).Select(r => string.Join(" ", r.Split(' ').TakeLast(2))));
+		Assert.Contains("Ann", rows[2]);
+		Assert.StartsWith("me    3 Ann", rows[4]);
 		Assert.Contains("rank     Survival", Run("rank", "wait 2"));
 	}
 
@@ -219,6 +226,7 @@ public class JobTests : Round
 		HurcUpdate bo = GameObject.FindGameObjectsWithTag("TAG_HURC").Select(g => g.GetComponent<HurcUpdate>()).Single(h => h != Mine);
 		Assert.Equal(new Vector3(10, 0.3f, 30), bo.transform.position);
 		Assert.Equal(120f, bo.windSpeed);
+		Assert.Equal(-1f, bo.GetComponent<MeshRenderer>().materials[0].GetTextureScale("_MainTex").y);
 
 		Assert.Contains("rank     1 / 2", Run("peer Bo 88 30 120", "wait 3"));
 		Assert.Equal(88f, bo.transform.position.x, 1);
