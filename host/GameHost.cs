@@ -48,7 +48,7 @@ public class GameHost
 		PlayerPrefs.path = prefsFile;
 		PhotonServer.Start(refuse);
 		AdManager.Instance = new AdManager();
-		Screen();
+		Screen(); // clears what an earlier run heard, showed and reported
 	}
 
 	/// <summary>Carries out one typed command, lets a tenth of a second pass (but after wait), and returns the screen.</summary>
@@ -87,8 +87,11 @@ public class GameHost
 				{
 					return "no storm to steer\n";
 				}
+				if (w[0] == "move")
+				{
+					mine.moveDirection = new Vector3(F(w[1]), 0, F(w[2])).normalized;
+				}
 				mine.moveSpeedScale = w[0] == "stop" ? 0f : w.Length > 3 ? F(w[3]) : 1f;
-				mine.moveDirection = w[0] == "stop" ? mine.moveDirection : new Vector3(F(w[1]), 0, F(w[2])).normalized;
 				break;
 			case "wait":
 				Engine.Run(F(w[1]));
@@ -224,7 +227,9 @@ public class GameHost
 			if (mine != null)
 			{
 				Vector3 p = mine.transform.position, e = mine.posInEarth;
-				s.AppendLine($"storm    at x {p.x:0.0} z {p.z:0.0} | posInEarth x {e.x:0.0} z {e.z:0.0}" + (mine.isSkillHide ? " | hidden" : "") + (mine.isSkillSprint ? " | sprinting" : ""));
+				Material look = mine.GetComponent<MeshRenderer>().materials[0];
+				s.AppendLine($"storm    at x {p.x:0.0} z {p.z:0.0} | posInEarth x {e.x:0.0} z {e.z:0.0} | {look.GetTexture("_MainTex")?.name}"
+					+ (look.GetTextureScale("_MainTex").y < 0 ? " northern" : " southern") + (mine.isSkillHide ? " | hidden" : "") + (mine.isSkillSprint ? " | sprinting" : ""));
 			}
 			s.AppendLine("storms   " + GameObject.FindGameObjectsWithTag("TAG_HURC").Length + " alive");
 		}

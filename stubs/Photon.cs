@@ -100,7 +100,6 @@ public class PhotonView : Component
 {
 	public PhotonPlayer owner { get; internal set; }
 	public int ownerId => owner?.ID ?? 0;
-	public int viewID { get; internal set; }
 	public object[] instantiationData { get; internal set; }
 	/// <summary>A player's object is its owner's; a scene object is the master client's.</summary>
 	public bool isMine => owner == null ? PhotonNetwork.isMasterClient : owner == PhotonNetwork.player;
@@ -141,7 +140,6 @@ public struct PhotonMessageInfo
 public static class PhotonNetwork
 {
 	static bool offline, connecting;
-	static int lastViewId;
 	static float sendTimer;
 
 	public static PhotonPlayer player { get; internal set; } = new PhotonPlayer();
@@ -239,14 +237,13 @@ public static class PhotonNetwork
 	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) =>
 		Spawn(null, prefabName, position, rotation, data);
 
-	/// <summary>The view's owner, id and instantiation data are in place before Awake.</summary>
+	/// <summary>The view's owner and instantiation data are in place before Awake.</summary>
 	internal static GameObject Spawn(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation, object[] data) =>
 		Engine.Clone(Resources.Load<GameObject>(prefabName), position, rotation, go =>
 		{
 			foreach (PhotonView view in go.GetComponents<PhotonView>())
 			{
 				view.owner = owner;
-				view.viewID = ++lastViewId;
 				view.instantiationData = data;
 			}
 		});
@@ -298,7 +295,7 @@ public static class PhotonServer
 	internal static readonly List<Room> rooms = new List<Room>();
 
 	/// <summary>When set, connecting fails.</summary>
-	public static bool refuse;
+	internal static bool refuse;
 
 	/// <summary>Starts the server afresh, and the client with it: no rooms, not connected.</summary>
 	public static void Start(bool refuseConnections)

@@ -22,9 +22,8 @@ public class JobTests : Round
 		Assert.Equal(15, Robots.Length);
 		Assert.All(Robots, r => Assert.InRange(r.windSpeed, 30f, 800f));
 		Assert.Contains("banner shown", screen);
-		Material look = Mine.GetComponent<MeshRenderer>().materials[0];
-		Assert.Equal("hur_" + Mine.hurcNO, look.GetTexture("_MainTex").name);
-		Assert.Equal(Mine.transform.position.z >= 0 ? -1f : 1f, look.GetTextureScale("_MainTex").y);
+		Assert.InRange(Mine.hurcNO, 2, 6);
+		Assert.Contains($"| hur_{Mine.hurcNO} " + (Mine.transform.position.z >= 0 ? "northern" : "southern"), screen);
 	}
 
 	[Fact]
@@ -73,8 +72,8 @@ public class JobTests : Round
 		Touch(robot, 0.5f);
 		Assert.Equal(100, Main.scoreNum);
 		Assert.Equal(1, Main.roundKilled);
-		Transform layer = GameObject.Find("/MainCanvas/Name_layer").transform;
-		Text label = Enumerable.Range(0, layer.childCount).Select(i => layer.GetChild(i).GetComponent<Text>()).First(t => t.text == "+100");
+		Text label = GameObject.Find("/MainCanvas/Name_layer/pre_label_score").GetComponent<Text>();
+		Assert.Equal("+100", label.text);
 		Vector3 from = label.transform.position;
 
 		Touch(robot, 0.4f);
