@@ -109,7 +109,7 @@ public class GameHost
 				{
 					return "unknown command " + w[0] + "\n";
 				}
-				if (GameObject.Find("/MainCanvas/" + button.path) == null)
+				if (OnCanvas(button.path) == null)
 				{
 					return "no " + w[0] + " button on the screen\n";
 				}
@@ -182,7 +182,10 @@ public class GameHost
 		return storm == null ? null : storm.GetComponent<HurcUpdate>();
 	}
 
-	static string Text(string path) => GameObject.Find("/MainCanvas/" + path)?.GetComponent<Text>().text;
+	/// <summary>A shown object of the main canvas, by its path there; null when it isn't on the screen.</summary>
+	static GameObject OnCanvas(string path) => GameObject.Find("/MainCanvas/" + path);
+
+	static string Text(string path) => OnCanvas(path)?.GetComponent<Text>().text;
 
 	static string Row(string path) =>
 		$"{Text(path + "/Text_rno"),3} {Text(path + "/Text_rname"),-12} {Text(path + "/Text_rspeed")}";
@@ -197,16 +200,16 @@ public class GameHost
 		s.AppendLine("network  " + (PhotonNetwork.offlineMode ? "offline" : room != null ? $"online, room {room.Name}, {room.PlayerCount} player(s)" : PhotonNetwork.connected ? "connected" : "not connected"));
 		if (scene == "game_main")
 		{
-			Vector2 needle = GameObject.Find("/MainCanvas/Panel_hud/Image_indc").GetComponent<RectTransform>().anchoredPosition;
+			Vector2 needle = OnCanvas("Panel_hud/Image_indc").GetComponent<RectTransform>().anchoredPosition;
 			s.AppendLine($"HUD      {Text("Panel_hud/Text_name")} | {Text("Panel_hud/Text_mph")} mph | {Text("Panel_hud/Text_cat")} | needle {needle.x:0}");
 			s.AppendLine($"coins    {Text("Text_coin")} | score {Text("Text_score")}");
-			if (GameObject.Find("/MainCanvas/Button_rank/rank_detail") == null)
+			if (OnCanvas("Button_rank/rank_detail") == null)
 			{
 				s.AppendLine("rank     " + Text("Button_rank/rank_info/Text_info"));
 			}
 			foreach (string row in new[] { "rank_1", "rank_2", "rank_3", "rank_4", "rank_5", "rank_6", "rank_me" })
 			{
-				if (GameObject.Find("/MainCanvas/Button_rank/rank_detail/" + row) != null)
+				if (OnCanvas("Button_rank/rank_detail/" + row) != null)
 				{
 					s.AppendLine((row == "rank_me" ? "me  " : "rank ") + Row("Button_rank/rank_detail/" + row));
 				}
@@ -215,11 +218,11 @@ public class GameHost
 			{
 				s.AppendLine("tip      " + tip);
 			}
-			if (GameObject.Find("/MainCanvas/Panel_gameover/Panel_board") != null)
+			if (OnCanvas("Panel_gameover/Panel_board") != null)
 			{
 				s.AppendLine($"GAME OVER  peak {Text("Panel_gameover/Panel_board/Text_valwinds")} | kills {Text("Panel_gameover/Panel_board/Text_valkilled")} | score {Text("Panel_gameover/Panel_board/Text_valscore")} | continue, leave");
 			}
-			if (GameObject.Find("/MainCanvas/Panel_gameover/Panel_reward") != null)
+			if (OnCanvas("Panel_gameover/Panel_reward") != null)
 			{
 				s.AppendLine("GAME OVER  a reward video is offered | reward, continue, leave");
 			}
