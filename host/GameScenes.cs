@@ -1,6 +1,7 @@
 // The engine's part that the Unity editor holds for the game: the prefabs and the game_main scene,
 // built in code with the names and components that the scripts look up. Art is blank placeholders.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -51,10 +52,7 @@ public static class GameScenes
 
 	static GameObject Ui(string name, GameObject parent, params Type[] components)
 	{
-		Type[] types = new Type[components.Length + 1];
-		types[0] = typeof(RectTransform);
-		components.CopyTo(types, 1);
-		GameObject go = new GameObject(name, types);
+		GameObject go = new GameObject(name, components.Prepend(typeof(RectTransform)).ToArray());
 		go.transform.SetParent(parent?.transform, false);
 		return go;
 	}
