@@ -134,15 +134,17 @@ public class JobTests : Round
 	}
 
 	[Fact]
-	public void TouchingACoinAddsOneAndCoinsAreToppedUp()
+	public void TouchingACoinAddsOneAndCoinsAreToppedUpOnTheMap()
 	{
 		Run("play 2 Ann");
 		Alone();
 		Touch(GameObject.FindGameObjectsWithTag("TAG_COIN")[0].transform, 1f / 60);
 		Assert.Contains("coins    1", host.Screen());
 		Assert.Equal(9, Count("TAG_COIN"));
+		Put(Mine, 210, 32); // past the seam, over the same sea
 		Run("wait 5");
 		Assert.Equal(10, Count("TAG_COIN"));
+		Assert.All(GameObject.FindGameObjectsWithTag("TAG_COIN"), c => Assert.Contains(c.transform.parent.gameObject, new[] { Main.earthWest, Main.earthEast }));
 	}
 
 	[Fact]
