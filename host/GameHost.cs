@@ -62,7 +62,7 @@ public class GameHost
 		}
 		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
 		{
-			said = "usage: play [mode] [name] | move DX DZ [SCALE] | stop | wait SECONDS | hide | sprint | rank | exit | continue | leave | reward"
+			said = "usage: play [mode] [name] [room] | move DX DZ [SCALE] | stop | wait SECONDS | hide | sprint | rank | exit | continue | leave | reward"
 				+ " | peer NAME X Z MPH | peer NAME rpc METHOD [ARG] | peer NAME leave | quit\n";
 		}
 		return said + Screen();
@@ -78,6 +78,10 @@ public class GameHost
 				if (scene != "game_title")
 				{
 					return "play starts a round from the title screen\n";
+				}
+				if (w.Length > 3)
+				{
+					PlayerPrefs.SetString("hurc_partyroom", w[3]);
 				}
 				Play(w.Length > 1 ? int.Parse(w[1]) : 1, w.Length > 2 ? w[2] : PlayerPrefs.GetString("hurc_myname", "Player"));
 				break;
@@ -120,7 +124,7 @@ public class GameHost
 		return "";
 	}
 
-	/// <summary>What the title screen does on play: mode, name and colour, offline mode, a room, the game scene.</summary>
+	/// <summary>What the title screen does on play (it also keeps mode 3's party room): mode, name and colour, offline mode, a room, the game scene.</summary>
 	static void Play(int mode, string name)
 	{
 		MenuNet.GameMode = mode;
@@ -170,6 +174,8 @@ public class GameHost
 		}
 		return "";
 	}
+
+	static string Offset(float d) => (d < 0 ? "" : "+") + d.ToString("0.0", CultureInfo.InvariantCulture);
 
 	static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
@@ -233,6 +239,7 @@ public class GameHost
 				Material look = mine.GetComponent<MeshRenderer>().materials[0];
 				s.AppendLine($"storm    at x {p.x:0.0} z {p.z:0.0} | posInEarth x {e.x:0.0} z {e.z:0.0} | {look.GetTexture("_MainTex")?.name}"
 					+ (look.GetTextureScale("_MainTex").y < 0 ? " northern" : " southern") + (mine.isSkillHide ? " | hidden" : "") + (mine.isSkillSprint ? " | sprinting" : ""));
+				s.AppendLine("near     " + string.Join(" | ", new[] { Near("coin", "TAG_COIN", 1, mine), Near("cloud", "TAG_CLOUD", 1, mine), Near("storms", "TAG_HURC", 3, mine) }.Where(n => n != "")));
 			}
 			s.AppendLine("storms   " + GameObject.FindGameObjectsWithTag("TAG_HURC").Length + " alive");
 		}
@@ -240,6 +247,19 @@ public class GameHost
 		Heard(s, "ads      ", AdManager.Instance.calls);
 		Heard(s, "reported ", Social.reported);
 		return s.ToString();
+	}
+
+	/// <summary>Stands in for the drawn map: the nearest drawn objects of a tag, other than the player's storm,
+	/// each with its offset from it, x then z; a storm also with its name label and wind.</summary>
+	static string Near(string title, string tag, int count, HurcUpdate mine)
+	{
+		Vector3 p = mine.transform.position;
+		IEnumerable<string> near = GameObject.FindGameObjectsWithTag(tag)
+			.Where(g => g != mine.gameObject && (tag != "TAG_HURC" || g.GetComponent<Renderer>().enabled))
+			.OrderBy(g => Vector3.Distance(g.transform.position, p)).Take(count)
+			.Select(g => (g.GetComponent<HurcUpdate>() is HurcUpdate h ? $"{(h is RobotUpdate r ? r.robotName : h.GetComponent<PhotonView>().owner.NickName)} {(int)h.windSpeed} mph " : "")
+				+ Offset(g.transform.position.x - p.x) + " " + Offset(g.transform.position.z - p.z));
+		return near.Any() ? title + " " + string.Join(", ", near) : "";
 	}
 
 	static void Heard(StringBuilder s, string title, List<string> items)

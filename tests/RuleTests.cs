@@ -120,8 +120,7 @@ public class RuleTests : Round
 		Assert.Equal((Vector3)room.CustomProperties["WindyDirection"], MainManager.WindyDirection);
 
 		Run("exit");
-		PlayerPrefs.SetString("hurc_partyroom", "club");
-		Run("play 3 Ann");
+		Run("play 3 Ann club");
 		Die();
 		Run("continue");
 		Assert.Equal("club", PhotonNetwork.room.Name);
