@@ -108,7 +108,7 @@ public class RankUpdate : MonoBehaviour
 					if (PhotonNetwork.connected && tmpObj.GetComponent<PhotonView>() != null)
 					{
 						pp = tmpObj.GetComponent<PhotonView>().owner;
-						// Players with no owner get hue 66; otherwise the hue comes from the
+						// Players with no owner get hue 66 and no name; otherwise the hue comes from the
 						// owner's "myColor" custom property, which must be a float for the cast.
 						tmpColor = ColorHSV.GetRandomColor(pp == null ? 66 : (float) pp.CustomProperties["myColor"], 200.0F / 255.0F, 220.0F / 255.0F);
 						t = transform.Find("rank_detail/rank_" + (i + 1));
@@ -116,7 +116,7 @@ public class RankUpdate : MonoBehaviour
 						ui.text = (i + 1).ToString();
 						ui.color = tmpColor;
 						ui = t.Find("Text_rname").GetComponent<Text>();
-						ui.text = pp.NickName;
+						ui.text = pp == null ? "" : pp.NickName;
 						ui.color = tmpColor;
 						ui = t.Find("Text_rspeed").GetComponent<Text>();
 						ui.text = (int) tmpObj.GetComponent<HurcUpdate>().windSpeed + " mph";
