@@ -87,13 +87,13 @@ public class MainManager : Photon.PunBehaviour {
 		QuarterEarthWidth = HalfEarthWidth / 2.0f;
 		LimitEarthHeight = 40.0f;
 		// Online rooms share one wind direction through room properties; offline play rolls its
-		// own and uses fewer coins and clouds.
+		// own and uses fewer coins and clouds. The limits are static, so each round sets its own.
 		if (!PhotonNetwork.offlineMode && PhotonNetwork.connected) {
 			WindyDirection = (Vector3)PhotonNetwork.room.CustomProperties ["WindyDirection"];
+			MAX_COIN = 20;
+			MAX_MYCLOUDS = 30;
 		} else {
 			WindyDirection = new Vector3 (Random.Range (-1f, 1f), 0, Random.Range (-1f, 1f));
-			// These statics persist across scene loads, so after offline play the lower limits
-			// stay in effect.
 			MAX_COIN = 10;
 			MAX_MYCLOUDS = 26;
 		}
