@@ -169,7 +169,7 @@ public class HurcUpdate : MonoBehaviour
 
         posInEarth = transform.localPosition;
 
-        labelName = ((GameObject)Instantiate(preLabelName, Vector3.zero, Quaternion.identity)).transform;
+        labelName = Instantiate(preLabelName, Vector3.zero, Quaternion.identity).transform;
         labelName.SetParent(GameObject.Find("/MainCanvas/Name_layer").transform, false);
 
         Vector3 pos = transform.position;
@@ -528,7 +528,7 @@ public class HurcUpdate : MonoBehaviour
                                     mainManager.addKilled(1);
                                     mainManager.addScore(addscore);
 
-                                    Transform labelScore = ((GameObject)Instantiate(mainManager.preLabelScore, temp.transform.position, Quaternion.identity)).transform;
+                                    Transform labelScore = Instantiate(mainManager.preLabelScore, temp.transform.position, Quaternion.identity).transform;
                                     labelScore.GetComponent<Text>().text = "+" + addscore;
                                     labelScore.GetComponent<Text>().fontSize = 20;
                                     labelScore.GetComponent<LabelScoreUpdate>().TextColor = tempHurc.myColor;

@@ -136,7 +136,7 @@ public class MainManager : Photon.PunBehaviour {
 					GameObject hurc = PhotonNetwork.Instantiate ("pre_hurc", 
 						                  randomPos, 
 						                  Quaternion.Euler (0.0f, 0.0f, 0.0f), 
-						                  0, new object[]{ Random.Range (2, 7), randomPos.z >= 0f ? true : false });
+						                  0, new object[]{ Random.Range (2, 7), randomPos.z >= 0f });
 
 					(Camera.main.GetComponent (typeof(CameraFollow)) as CameraFollow).MyHurc = hurc;
 

@@ -78,7 +78,7 @@ public class RobotUpdate : HurcUpdate
         earthWest = GameObject.Find("/earth_west");
         earthEast = GameObject.Find("/earth_east");
 
-        labelName = (Instantiate(preLabelName, Vector3.zero, Quaternion.identity) as GameObject).transform;
+        labelName = Instantiate(preLabelName, Vector3.zero, Quaternion.identity).transform;
         labelName.SetParent(GameObject.Find("/MainCanvas/Name_layer").transform, false);
 
         Vector3 pos = transform.position;
@@ -342,7 +342,7 @@ public class RobotUpdate : HurcUpdate
                     tmpMMC.constantMin = 3.0F * tmpMultiplier;
                     tmpMMC.constantMax = 4.0F * tmpMultiplier;
                     psMain.startSize = tmpMMC;
-                    psMain.maxParticles = (int)(60);
+                    psMain.maxParticles = 60;
                     ParticleSystem.EmissionModule psEmission = ps.emission;
                     psEmission.rateOverTime = 12 * tmpMultiplier;
                     ParticleSystem.ShapeModule psShape = ps.shape;
