@@ -160,8 +160,7 @@ public class HurcUpdate : MonoBehaviour
 
     private void Start() 
     {
-        MainManager mm = Camera.main.GetComponent<MainManager>();
-        mainManager = mm;
+        mainManager = Camera.main.GetComponent<MainManager>();
 
         earth = GameObject.Find("/earth");
         earthWest = GameObject.Find("/earth_west");
@@ -182,7 +181,7 @@ public class HurcUpdate : MonoBehaviour
         labelName.GetComponent<Text>().color = myColor;
         labelName.GetComponent<Text>().text = photonView.owner.NickName;
 
-        mm.hurcList.Add(gameObject);
+        mainManager.hurcList.Add(gameObject);
 
         //粒子系统
         wavePS = transform.GetChild(0).GetComponent<ParticleSystem>();
@@ -209,7 +208,7 @@ public class HurcUpdate : MonoBehaviour
         }
         else
         {
-            mm.mineHurc = gameObject;
+            mainManager.mineHurc = gameObject;
 
             hudbgImage = GameObject.Find("/MainCanvas/Panel_hud").GetComponent<Image>();
             hudWidth = GameObject.Find("/MainCanvas/Panel_hud").GetComponent<RectTransform>().rect.width;
@@ -601,9 +600,7 @@ public class HurcUpdate : MonoBehaviour
                     float bilv = (transform.localScale.x - HURC_MIN_SIZE) / (HURC_OVER_SIZE - HURC_MIN_SIZE);
                     float psScale = 1 + 2 * bilv;
 
-                    ParticleSystem ps = wavePS;
-
-                    var main = ps.main;
+                    var main = wavePS.main;
                     main.startSpeed = 0.4f * psScale;
                     var startSize = main.startSize;
                     startSize.constantMin = 3 * psScale;
@@ -611,10 +608,10 @@ public class HurcUpdate : MonoBehaviour
                     main.startSize = startSize;
                     main.maxParticles = (int)(20 * psScale);
 
-                    var ee = ps.emission;
+                    var ee = wavePS.emission;
                     ee.rateOverTime = 12 * psScale;
 
-                    var shape = ps.shape;
+                    var shape = wavePS.shape;
                     shape.radius = 0.4f * psScale;
                 }
                 else
@@ -622,9 +619,7 @@ public class HurcUpdate : MonoBehaviour
                     float bilv = (transform.localScale.x - HURC_OVER_SIZE) / (HURC_MAX_SIZE - HURC_OVER_SIZE);
                     float psScale = 3 + 2 * bilv;
 
-                    ParticleSystem ps = wavePS;
-
-                    var main = ps.main;
+                    var main = wavePS.main;
                     main.startSpeed = 0.4f * psScale;
                     var startSize = main.startSize;
                     startSize.constantMin = 3 * psScale;
@@ -632,10 +627,10 @@ public class HurcUpdate : MonoBehaviour
                     main.startSize = startSize;
                     main.maxParticles = 60;
 
-                    var ee = ps.emission;
+                    var ee = wavePS.emission;
                     ee.rateOverTime = 12 * psScale;
 
-                    var shape = ps.shape;
+                    var shape = wavePS.shape;
                     shape.radius = 0.4f * psScale;
                 }
 

@@ -318,34 +318,32 @@ public class RobotUpdate : HurcUpdate
                     // it, so particles grow smoothly across the boundary.
                     float tmpScale = (transform.localScale.x - HURC_MIN_SIZE) / (HURC_OVER_SIZE - HURC_MIN_SIZE);
                     float tmpMultiplier = 1 + 2 * tmpScale;
-                    ParticleSystem ps = wavePS;
-                    ParticleSystem.MainModule psMain = ps.main;
+                    ParticleSystem.MainModule psMain = wavePS.main;
                     psMain.startSpeed = 0.4F * tmpMultiplier;
                     ParticleSystem.MinMaxCurve tmpMMC = psMain.startSize;
                     tmpMMC.constantMin = 3.0F * tmpMultiplier;
                     tmpMMC.constantMax = 4.0F * tmpMultiplier;
                     psMain.startSize = tmpMMC;
                     psMain.maxParticles = (int) (20 * tmpMultiplier);
-                    ParticleSystem.EmissionModule psEmission = ps.emission;
+                    ParticleSystem.EmissionModule psEmission = wavePS.emission;
                     psEmission.rateOverTime = 12 * tmpMultiplier;
-                    ParticleSystem.ShapeModule psShape = ps.shape;
+                    ParticleSystem.ShapeModule psShape = wavePS.shape;
                     psShape.radius = 0.4F * tmpMultiplier;
                 }
                 else
                 {
                     float tmpScale = (transform.localScale.x - HURC_OVER_SIZE) / (HURC_MAX_SIZE - HURC_OVER_SIZE);
                     float tmpMultiplier = 3 + 2.0F * tmpScale;
-                    ParticleSystem ps = wavePS;
-                    ParticleSystem.MainModule psMain = ps.main;
+                    ParticleSystem.MainModule psMain = wavePS.main;
                     psMain.startSpeed = 0.4F * tmpMultiplier;
                     ParticleSystem.MinMaxCurve tmpMMC = psMain.startSize;
                     tmpMMC.constantMin = 3.0F * tmpMultiplier;
                     tmpMMC.constantMax = 4.0F * tmpMultiplier;
                     psMain.startSize = tmpMMC;
                     psMain.maxParticles = 60;
-                    ParticleSystem.EmissionModule psEmission = ps.emission;
+                    ParticleSystem.EmissionModule psEmission = wavePS.emission;
                     psEmission.rateOverTime = 12 * tmpMultiplier;
-                    ParticleSystem.ShapeModule psShape = ps.shape;
+                    ParticleSystem.ShapeModule psShape = wavePS.shape;
                     psShape.radius = 0.4F * tmpMultiplier;
                 }
 
