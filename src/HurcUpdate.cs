@@ -479,7 +479,7 @@ public class HurcUpdate : MonoBehaviour
             {
                 float sum = 0f;//风暴数值变化
                 // Land is counted once per frame however many land colliders overlap.
-                bool isGoEvaly = true;//保证每次登陆判定只能减一次
+                bool isContactLand = true;//保证每次登陆判定只能减一次
 
                 for (int i = 0; i < objList.Count; i++)
                 {
@@ -548,11 +548,11 @@ public class HurcUpdate : MonoBehaviour
                                 }
                             }
                         }
-                        else if (temp.tag == "TAG_LAND" && isGoEvaly)
+                        else if (temp.tag == "TAG_LAND" && isContactLand)
                         {
                             // A land loss at 250 mph is 0.016 * 2.5 = 0.04 per frame.
                             sum -= 0.016f * Mathf.Max(windSpeed / 100f, 1);
-                            isGoEvaly = false;
+                            isContactLand = false;
                         }
                     }
                     else

@@ -158,14 +158,14 @@ public class RobotUpdate : HurcUpdate
                 if (distance > 1.6F)
                 {
                     Vector3 dirV3 = mainManager.mineHurc.transform.position - transform.position;
-                    float distanceZ = dirV3.magnitude;
+                    float dirLength = dirV3.magnitude;
                     if (windSpeed > mainManager.mineHurc.GetComponent<HurcUpdate>().windSpeed)
                     {
-                        moveDirection = dirV3 / distanceZ;
+                        moveDirection = dirV3 / dirLength;
                     }
                     else
                     {
-                        moveDirection = (dirV3 / distanceZ) * (-1.0F);
+                        moveDirection = (dirV3 / dirLength) * (-1.0F);
                     }
                     // The speed is only re-rolled when the chase begins, not on every frame of it.
                     if (!isHunting)
@@ -422,10 +422,10 @@ public class RobotUpdate : HurcUpdate
         wavePSE.enabled = false;
         transform.GetChild(1).GetComponent<ParticleSystem>().Play();
         // The destroy is delayed one second so the burst effect on child 1 can play.
-        StartCoroutine(needDisconnect());
+        StartCoroutine(needDestroy());
     }
 
-    IEnumerator needDisconnect()
+    IEnumerator needDestroy()
     {
         yield return new WaitForSeconds(1.0F);
         Destroy(gameObject);
